@@ -96,6 +96,22 @@ namespace Tests
         }
 
         [Fact]
+        public void SelectQuitsOnlyAfterTheEnding()
+        {
+            Manager();
+            var player = Player();
+            Ending(new Vector3(5, 0, 0));
+            player.Select(default);
+            player.Select(default);
+            Frames(1);
+            Assert.Equal(0, Quits);
+            player.transform.position = new Vector3(5, 0, 0);
+            Frames(1);
+            player.Select(default);
+            Assert.Equal(1, Quits);
+        }
+
+        [Fact]
         public void EndingStopsThePlayerDimsFadesTheSoundAndShowsHowToQuit()
         {
             Manager();

@@ -120,7 +120,9 @@ namespace Entities
             if (other.CompareTag("Player"))
             {
                 // The entering object must carry a Player component.
-                other.GetComponent<Player>().DisableMoving();
+                var player = other.GetComponent<Player>();
+                player.DisableMoving();
+                player.EnableSelectToFinish();
                 _canFade = true;
             }
         }

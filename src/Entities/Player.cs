@@ -98,5 +98,10 @@ namespace Entities
         {
             _canMove = false;
         }
+
+        public void EnableSelectToFinish()
+        {
+            _selectToFinish = true;
+        }
     }
 }
