@@ -59,7 +59,11 @@ namespace Tests
             Assert.Equal(1f, Emission(renderer));
             Frames(10);
             Assert.InRange(Emission(renderer), 0.5f, 0.99f);
-            Frames(60);
+            player.transform.position = default;
+            Frames(50);
+            Assert.Equal(1f, Emission(renderer));
+            player.transform.position = new Vector3(0, 0, 5);
+            Frames(100);
             Assert.Equal(0f, Emission(renderer));
         }
 
@@ -67,8 +71,14 @@ namespace Tests
         public void PermaActivatedScreenStaysLitAndIgnoresThePlayer()
         {
             Manager();
-            FloorScreen(out var renderer).PermaActivateScreen();
+            var screen = FloorScreen(out var renderer);
             var player = Player();
+            Frames(5);
+            screen.PermaActivateScreen();
+            Frames(100);
+            player.transform.position = new Vector3(0, 0, 5);
+            Frames(5);
+            player.transform.position = default;
             Frames(5);
             player.transform.position = new Vector3(0, 0, 5);
             Frames(100);

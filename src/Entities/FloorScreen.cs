@@ -8,7 +8,7 @@ namespace Entities
     /// <summary>
     /// Floor screen that takes its material from GameplayManager. It glows when the player enters
     /// and fades out once the player has been away for _fadeWaitTime seconds. Permanent activation
-    /// stops new fades.
+    /// stops the running fade and any new one.
     /// </summary>
     public class FloorScreen : MonoBehaviour
     {
@@ -64,8 +64,11 @@ namespace Entities
                 if(! _narrativeActivated)
                 {
                     _playerHasEntered = true;
-                    // Fades share _currentPosition, so each fade continues from wherever the
-                    // previous one stopped.
+                    // A countdown that ran out on an earlier visit starts again.
+                    _timeUntilFading = _fadeWaitTime;
+                    // The running fade is stopped. Fades share _currentPosition, so each fade
+                    // continues from wherever the previous one stopped.
+                    StopAllCoroutines();
                     StartCoroutine(FadeScreen(true));
                 }
 
@@ -121,7 +124,10 @@ namespace Entities
         public void PermaActivateScreen()
         {
             _meshRenderer.materials[1].SetFloat(EmitRate, 1);
-            // Stops entering and staying from starting fades or resetting the countdown.
+            // Stops the running fade and countdown, and stops entering and staying from starting
+            // them again.
+            StopAllCoroutines();
+            _playerHasEntered = false;
             _narrativeActivated = true;
         }
 
@@ -132,6 +138,7 @@ namespace Entities
             {
                 // Cleared so the fade-out coroutine starts once rather than every frame.
                 _playerHasEntered = false;
+                StopAllCoroutines();
                 StartCoroutine(FadeScreen(false));
 
             }

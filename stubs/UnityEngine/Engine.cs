@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        private static readonly List<(IEnumerator Routine, int Frame)> Coroutines = new List<(IEnumerator, int)>();
+        private static readonly List<(IEnumerator Routine, int Frame, MonoBehaviour Owner)> Coroutines = new List<(IEnumerator, int, MonoBehaviour)>();
         private static readonly HashSet<(Collider Trigger, Collider Other)> Overlaps = new HashSet<(Collider, Collider)>();
         private static int _frame;
         internal static float Clock;
@@ -37,7 +37,7 @@ namespace UnityEngine
                 if (ready)
                 {
                     Coroutines.Remove(waiting);
-                    StartCoroutine(waiting.Routine);
+                    StartCoroutine(waiting.Routine, waiting.Owner);
                 }
             }
         }
@@ -52,13 +52,15 @@ namespace UnityEngine
             Overlaps.Clear();
         }
 
-        internal static void StartCoroutine(IEnumerator routine)
+        internal static void StartCoroutine(IEnumerator routine, MonoBehaviour owner)
         {
             if (routine.MoveNext())
             {
-                Coroutines.Add((routine, _frame));
+                Coroutines.Add((routine, _frame, owner));
             }
         }
+
+        internal static void StopCoroutines(MonoBehaviour owner) => Coroutines.RemoveAll(c => c.Owner == owner);
 
         private static List<MonoBehaviour> ActiveBehaviours()
         {

@@ -125,7 +125,9 @@ namespace UnityEngine
         private bool _awoken;
         internal bool Started;
 
-        public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(routine);
+        public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(routine, this);
+
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         internal void Awaken()
         {
