@@ -25,10 +25,10 @@ namespace Entities
                meshRenderer.materials[1].SetFloat(EmitRate, 0);
             }
 
-            TryGetComponent<SphereCollider>(out var meshCollider);
+            TryGetComponent<SphereCollider>(out var sphereCollider);
             // Needs a SphereCollider on this object. Its radius is the distance at which glow is
             // 0.
-            _maxRemap = meshCollider.radius;
+            _maxRemap = sphereCollider.radius;
         }
 
         // Start is called before the first frame update
